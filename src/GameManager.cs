@@ -339,7 +339,7 @@ public class GameManager : MonoBehaviour {
         InverseMat.DOColor(inverseMats[colorNow].GetColor("_RightTopColor"), "_RightTopColor", changeSpeed);
         InverseMat.DOColor(inverseMats[colorNow].GetColor("_RightBottomColor"), "_RightBottomColor", changeSpeed);
         InverseMat.DOColor(inverseMats[colorNow].GetColor("_LeftTopColor"), "_LeftTopColor", changeSpeed);
-        InverseMat.DOColor(capMats[colorNow].GetColor("_LeftBottomColor"), "_LeftBottomColor", changeSpeed);
+        InverseMat.DOColor(inverseMats[colorNow].GetColor("_LeftBottomColor"), "_LeftBottomColor", changeSpeed);
 
         BackMat.DOColor(backMats[colorNow].GetColor("_Color1"), "_Color1", changeSpeed);
         BackMat.DOColor(backMats[colorNow].GetColor("_Color2"), "_Color2", changeSpeed);
@@ -401,7 +401,7 @@ public class GameManager : MonoBehaviour {
         InverseMat.DOColor(inverseMats[colorNow].GetColor("_RightTopColor"), "_RightTopColor", changeSpeed);
         InverseMat.DOColor(inverseMats[colorNow].GetColor("_RightBottomColor"), "_RightBottomColor", changeSpeed);
         InverseMat.DOColor(inverseMats[colorNow].GetColor("_LeftTopColor"), "_LeftTopColor", changeSpeed);
-        InverseMat.DOColor(capMats[colorNow].GetColor("_LeftBottomColor"), "_LeftBottomColor", changeSpeed);
+        InverseMat.DOColor(inverseMats[colorNow].GetColor("_LeftBottomColor"), "_LeftBottomColor", changeSpeed);
 
         BackMat.DOColor(backMats[colorNow].GetColor("_Color1"), "_Color1", changeSpeed);
         BackMat.DOColor(backMats[colorNow].GetColor("_Color2"), "_Color2", changeSpeed);
