@@ -5,6 +5,7 @@
  */
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -95,12 +96,9 @@ namespace UnityEngine
             List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
             foreach (GameObject go in scene.ToArray())
             {
-                foreach (Component component in go.activeInHierarchy ? go.components.ToArray() : new Component[0])
+                if (go.activeInHierarchy)
                 {
-                    if (component is MonoBehaviour behaviour)
-                    {
-                        behaviours.Add(behaviour);
-                    }
+                    behaviours.AddRange(go.components.OfType<MonoBehaviour>());
                 }
             }
             return behaviours;
